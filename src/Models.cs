@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -13,6 +14,24 @@ public class CheckItem
     public string? Message { get; set; }
     public System.Windows.Media.Brush? Brush { get; set; }
     public System.Windows.Media.Brush? Border { get; set; }
+}
+
+public class Macro
+{
+    public string Id { get; set; } = "";
+    public string Name { get; set; } = "";
+    public string? Group { get; set; }
+    public string? Description { get; set; }
+    public bool Repeat { get; set; }
+    public List<MacroStep> Steps { get; set; } = new();
+}
+
+public class MacroStep
+{
+    /// <summary>
+    /// Milliseconds.
+    /// </summary>
+    public int Delay { get; set; }
 }
 
 public class MacroVM : INotifyPropertyChanged
