@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
@@ -49,7 +50,7 @@ public partial class LoginWindow : Window
 
     private async void LoginBtn_Click(object sender, RoutedEventArgs e) => await DoLogin();
 
-    private async System.Threading.Tasks.Task DoLogin()
+    private async Task DoLogin()
     {
         string email = EmailBox.Text.Trim(), pass = PassBox.Password;
         if (email.Length == 0 || pass.Length == 0) { ShowError("Enter your email and password."); return; }

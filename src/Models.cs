@@ -12,8 +12,8 @@ public class CheckItem
     public string? Glyph { get; set; }
     public string? Title { get; set; }
     public string? Message { get; set; }
-    public System.Windows.Media.Brush? Brush { get; set; }
-    public System.Windows.Media.Brush? Border { get; set; }
+    public Brush? Brush { get; set; }
+    public Brush? Border { get; set; }
 }
 
 public class Macro
@@ -58,7 +58,7 @@ public class MacroVM : INotifyPropertyChanged
     /// </summary>
     public string HotkeyText => main.Settings.Hotkeys.TryGetValue(Model.Id, out var h) ? h : "";
     public string HotkeyDisplay => string.IsNullOrEmpty(HotkeyText) ? "Set hotkey" : HotkeyDef.Display(HotkeyText);
-    public Brush HotkeyBrush => (Brush)System.Windows.Application.Current.Resources[string.IsNullOrEmpty(HotkeyText) ? "MutedBrush" : "TextBrush"];
+    public Brush HotkeyBrush => (Brush)Application.Current.Resources[string.IsNullOrEmpty(HotkeyText) ? "MutedBrush" : "TextBrush"];
     public Visibility RepeatVisibility => Model.Repeat ? Visibility.Visible : Visibility.Collapsed;
     public string RepeatTag => Model.Repeat ? "Hold to repeat" : "";
 
@@ -71,9 +71,9 @@ public class MacroVM : INotifyPropertyChanged
     }
 
     public event PropertyChangedEventHandler? PropertyChanged;
-    public void Raise(string p) => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(p));
+    public void Raise(string p) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(p));
     /// <summary>
     /// An empty property name tells WPF that every property changed.
     /// </summary>
-    public void RaiseAll() => PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(string.Empty));
+    public void RaiseAll() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
 }
