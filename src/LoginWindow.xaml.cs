@@ -62,7 +62,7 @@ public partial class LoginWindow : Window
             // token.
             if (!Session.Active)
             {
-                ShowError($"Your subscription is not active ({Session.DaysLeft} days left). " + "Open your account page to subscribe or renew.");
+                ShowError($"Your subscription is not active ({Session.DaysLeft} days left). Open your account page to subscribe or renew.");
                 SetBusy(false);
                 return;
             }

@@ -45,13 +45,13 @@ public class MacroVM : INotifyPropertyChanged
     /// <summary>
     /// A null or whitespace group falls under "My macros".
     /// </summary>
-    public string Group => string.IsNullOrWhiteSpace(Model.Group) ? "My macros" : Model.Group!;
+    public string Group => string.IsNullOrWhiteSpace(Model.Group) ? "My macros" : Model.Group;
     /// <summary>
     /// Without a description, steps with delays 50, 100 and 0 read "3 steps · 150 ms".
     /// </summary>
     public string Subtitle => string.IsNullOrWhiteSpace(Model.Description)
         ? $"{Model.Steps.Count} steps · {Model.Steps.Sum(s => s.Delay)} ms"
-        : Model.Description!;
+        : Model.Description;
 
     /// <summary>
     /// An empty string means no hotkey is set. It drives the display text and the brush.
